@@ -1,0 +1,154 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Net;
+using System.IO;
+using System.Text;
+using Forensic.Common;
+using Newtonsoft.Json;
+
+using Xamarin.Forms;
+
+namespace ForensicMobile
+{
+    public class ErrorEventArgs
+    {
+        public ErrorEventArgs(string errorMessage)
+        {
+            ErrorMessage = errorMessage;
+        }
+    public string ErrorMessage { get; set; }
+    }
+
+    public class DocumentListViewModel : BaseViewModel
+    {
+        public event EventHandler DocumentsLoaded;
+
+        private int pageCurrent;
+        const int itemsPerPage = 5;
+
+        public DocumentListViewModel()
+        {
+            Title = "Documents list";
+            Documents = new ObservableCollection<DocumentoXAccount>();
+            pageCurrent = 0;
+        }
+
+        public ObservableCollection<DocumentoXAccount> Documents { get; set; }
+
+
+        Command loadDocsCommand;
+
+        public Command LoadDocsCommand
+        {
+            get
+            {
+                return loadDocsCommand ?? (loadDocsCommand = new Command(() => ExecuteLoadDocsCommand(), () =>
+                {
+                    return !IsBusy;
+                }));
+            }
+        }
+
+        public void ExecuteLoadDocsCommand()
+        {
+            if (IsBusy)
+                return;
+            IsBusy = true;
+            LoadDocsCommand.ChangeCanExecute();
+
+            try
+            {
+                pageCurrent++;
+                HttpWebRequest reqDocList = Utils.GetApiDocumentsRequest(pageCurrent, itemsPerPage);
+                reqDocList.BeginGetResponse(new AsyncCallback(onEndGetData), (object)reqDocList);
+            }
+            catch
+            {
+                OnErrorOccurred("Unable to load documents.");
+            }
+        }
+
+        /// <summary>
+        /// Completes the asynchronous documents request and binds the received page
+        /// </summary>
+        /// <param name="result"></param>
+        void onEndGetData(IAsyncResult result)
+        {
+            try
+            {
+                var response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse;
+                if (response != null)
+                {
+
+                    string json;
+                    using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+                    {
+                        json = reader.ReadToEnd();
+                    }
+                    // display results, need to deserialize JSON string & model
+                    ApiResult<List<DocumentoXAccount>> resultObj = JsonConvert.DeserializeObject<ApiResult<List<DocumentoXAccount>>>(json);
+                    if (resultObj.ApiMessageType != "ERROR")
+                    {
+                        List<DocumentoXAccount> docList = resultObj.Object;
+                        HideLoadingAndDataBind(docList);
+                    }
+                    else
+                    {
+                        throw new Exception(resultObj.Message);
+                    }
+                }
+                else
+                {
+                    throw new Exception("Connection error");
+                }
+                
+            }
+            catch (Exception ex)
+            {
+                OnErrorOccurred(ex.Message);
+            }
+            finally
+            {
+                IsBusy = false;
+                LoadDocsCommand.ChangeCanExecute();
+            }
+        }
+                
+        private void HideLoadingAndDataBind(List<DocumentoXAccount> list)
+        {
+            if (list != null)
+            {
+                foreach (DocumentoXAccount d in list)
+                {
+                    Documents.Add(d);
+                }
+                if (list.Count < itemsPerPage)
+                {
+                    CanLoadMore = false;
+                }
+            }
+            else
+            {
+                CanLoadMore = false;
+            }
+            OnDocumentsLoaded(new EventArgs());
+        }
+
+
+        protected virtual void OnDocumentsLoaded(EventArgs e)
+        {
+            EventHandler handler = DocumentsLoaded;
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
+        public void SetFirstPage()
+        {
+            pageCurrent = 0;
+            CanLoadMore = true;
+        }
+    }
+}
