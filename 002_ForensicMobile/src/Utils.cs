@@ -27,9 +27,9 @@ namespace ForensicMobile
             UserData data = db.GetUserData();
             switch (data.Stato)
             {
-                case (int)UserStato.Initial: page = new RegistrationPage();
+                case (int)UserStato.NuovoAccount: page = new RegistrationPage();
                     break;
-                case (int)UserStato.Waiting: page = new ConfirmPage();
+                case (int)UserStato.Registrato: page = new ConfirmPage();
                     break;
                 default: page = new AppMasterPage(data);
                     break;
