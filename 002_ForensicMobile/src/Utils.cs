@@ -96,7 +96,7 @@ namespace ForensicMobile
         {
             if(string.IsNullOrEmpty(_apiBaseUrl))
             {
-                _apiBaseUrl = "https://www.docs-portal.example/api";
+                _apiBaseUrl = Environment.GetEnvironmentVariable("FORENSIC_API_URL") ?? "https://www.docs-portal.example/api";
             }
             return _apiBaseUrl;
         }
