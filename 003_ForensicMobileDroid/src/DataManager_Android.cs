@@ -6,7 +6,8 @@ using System.IO;
 using Android.App;
 using Forensic.Common;
 using Xamarin.Forms;
-using Android.Util;
+
+[assembly: Dependency(typeof(ForensicMobile.Droid.DataManager_Android))]
 
 namespace ForensicMobile.Droid
 {

@@ -7,6 +7,8 @@ using Android.Widget;
 using Android.Content;
 using Android.Net;
 
+[assembly: Dependency(typeof(ForensicMobile.Droid.Download_Android))]
+
 namespace ForensicMobile.Droid
 {
     [Android.Runtime.Preserve(AllMembers = true)]

@@ -9,9 +9,7 @@ using Android.Views;
 using Android.Widget;
 using ForensicMobile;
 using Forensic.Common;
-using Java.Security;
 using Android.Support.V4.App;
-using Android.Util;
 using System.Net;
 
 namespace ForensicMobile.Droid

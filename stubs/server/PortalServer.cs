@@ -109,6 +109,7 @@ namespace Forensic.Server
                         Registrations.Remove(info.RegistrationId);
                     else
                         Registrations.Add(info.RegistrationId);
+                    Console.WriteLine($"Device {(info.UnRegister ? "unregistered" : "registered")}: {info.RegistrationId}");
                     Reply(resp, new ApiResult(ApiMessageType.INFO));
                     return;
             }
