@@ -75,7 +75,7 @@ namespace ForensicMobile.Droid
 
             foreach (var file in result)
             {
-                UIUserFile uifile = new UIUserFile { FileName = file.FileName, DataAcquisto = file.DataAcquisto, DataDownload = file.DataDownload, Titolo = file.Titolo, Importo = file.Importo };
+                UIUserFile uifile = new UIUserFile { guid = file.guid, FileName = file.FileName, DataAcquisto = file.DataAcquisto, DataDownload = file.DataDownload, Titolo = file.Titolo, Importo = file.Importo };
                 files.Add(uifile);
             }
 

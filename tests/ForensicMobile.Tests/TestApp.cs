@@ -1,12 +1,15 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using Android;
+using Forensic.Common;
 using Forensic.Server;
 using ForensicMobile.Droid;
 using Xamarin.Forms;
+using Xunit;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -64,5 +67,50 @@ namespace ForensicMobile.Tests
         }
 
         public static void Click(Button button) => Host.Run(() => ((IButtonController)button).SendClicked());
+
+        public static IDbManager Db => DependencyService.Get<IDbManager>();
+
+        /// <summary>Starts the app with the stored user in this state and presses Enter.</summary>
+        public static Page Enter(int stato)
+        {
+            Launch();
+            var user = Db.GetUserData();
+            user.Stato = stato;
+            Db.SetUserData(user);
+            Click((Button)((HomePage)MainPage).Content);
+            return MainPage;
+        }
+
+        public static T Named<T>(Element page, string name) where T : Element => Host.Run(() => page.FindByName<T>(name));
+
+        public static void Type(Element page, string name, string text) => Host.Run(() => page.FindByName<Entry>(name).Text = text);
+
+        /// <summary>Registers a new account through the pages and confirms it; returns its token.</summary>
+        public static string SignIn()
+        {
+            string email = Guid.NewGuid().ToString("N") + "@example.org";
+            var registration = Enter(0);
+            Type(registration, "nome", "Ada");
+            Type(registration, "cognome", "Rossi");
+            Type(registration, "email", email);
+            Click(Named<Button>(registration, "btn"));
+            Assert.True(Host.WaitFor(() => Application.Current.MainPage is ConfirmPage));
+            Type(MainPage, "confirmEntry", Server.CodeSentTo(email));
+            Click(Host.Run(() => ((StackLayout)((ContentPage)MainPage).Content).Children.OfType<Button>().First()));
+            Assert.True(Host.WaitFor(() => Application.Current.MainPage is AppMasterPage));
+            return Db.GetUserData().Token;
+        }
+
+        public static void OpenMenu(string text) => Host.Run(() =>
+        {
+            var menu = ((MenuPage)((AppMasterPage)Application.Current.MainPage).Master).Menu;
+            menu.SelectedItem = ((IEnumerable<MenuItem>)menu.ItemsSource).First(item => item.Text == text);
+        });
+
+        public static List<T> Items<T>(ListView list) => Host.Run(() => ((IEnumerable<T>)list.ItemsSource).ToList());
+
+        public static void Tap(ListView list, int index) => Host.Run(() => list.NotifyRowTapped(index, null));
+
+        public static void Toolbar(Page page, string text) => Host.Run(() => ((IMenuItemController)page.ToolbarItems.First(t => t.Text == text)).Activate());
     }
 }
