@@ -54,8 +54,6 @@ namespace Gcm.Client
                 OnMessage(context, intent);
             else if (intent.Extras?.GetString("unregistered") is string unregistered)
                 OnUnRegistered(context, unregistered);
-            else if (intent.Extras?.GetString("error") is string error)
-                OnError(context, error);
             else
                 OnRegistered(context, intent.Extras?.GetString("registration_id"));
         }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Android;
 using Android.Content;
+using Android.Widget;
 using Forensic.Common;
 using ForensicMobile.Droid;
 using Xamarin.Forms;
@@ -142,6 +143,10 @@ namespace ForensicMobile.Tests
             Tap(list, 1);
             Assert.True(Host.WaitFor(() => Context.Started.Count > 0 && Context.Started.Last().Data.ToString().EndsWith("/digital-evidence.pdf")));
             Assert.Equal((Intent.ActionView, "application/pdf"), (Context.Started.Last().Action, Context.Started.Last().Type));
+            Host.PdfViewerInstalled = false;
+            Tap(list, 1);
+            Host.PdfViewerInstalled = true;
+            Assert.Equal("No application available to view PDF", Toast.Shown.Last());
 
             Tap(list, 0);
             Assert.True(Host.WaitFor(() => Top is DocumentDetails));
