@@ -38,13 +38,7 @@ namespace ForensicMobile.Tests
         [Fact]
         public void ConfirmationStoresTheTokenAndOpensTheApp()
         {
-            Enter(0);
-            Type(MainPage, "nome", "Bea");
-            Type(MainPage, "cognome", "Verdi");
-            Type(MainPage, "email", "bea@example.org");
-            Click(Named<Button>(MainPage, "btn"));
-            Assert.True(Host.WaitFor(() => Application.Current.MainPage is ConfirmPage));
-            var confirm = (ConfirmPage)MainPage;
+            var confirm = Register("bea@example.org");
             var send = Host.Run(() => (Button)((StackLayout)confirm.Content).Children[1]);
 
             Type(confirm, "confirmEntry", "   ");

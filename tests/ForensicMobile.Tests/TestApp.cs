@@ -85,16 +85,23 @@ namespace ForensicMobile.Tests
 
         public static void Type(Element page, string name, string text) => Host.Run(() => page.FindByName<Entry>(name).Text = text);
 
-        /// <summary>Registers a new account through the pages and confirms it; returns its token.</summary>
-        public static string SignIn()
+        /// <summary>Registers a new account through the pages; returns the page that asks for the code.</summary>
+        public static ConfirmPage Register(string email)
         {
-            string email = Guid.NewGuid().ToString("N") + "@example.org";
             var registration = Enter(0);
             Type(registration, "nome", "Ada");
             Type(registration, "cognome", "Rossi");
             Type(registration, "email", email);
             Click(Named<Button>(registration, "btn"));
             Assert.True(Host.WaitFor(() => Application.Current.MainPage is ConfirmPage));
+            return (ConfirmPage)MainPage;
+        }
+
+        /// <summary>Registers a new account through the pages and confirms it; returns its token.</summary>
+        public static string SignIn()
+        {
+            string email = Guid.NewGuid().ToString("N") + "@example.org";
+            Register(email);
             Type(MainPage, "confirmEntry", Server.CodeSentTo(email));
             Click(Host.Run(() => ((StackLayout)((ContentPage)MainPage).Content).Children.OfType<Button>().First()));
             Assert.True(Host.WaitFor(() => Application.Current.MainPage is AppMasterPage));
