@@ -20,7 +20,7 @@ namespace Forensic.Common
             for (int I = 0; I < 8; I++)
             {
 
-                int index = rnd.Next(0, str.Length - 1);
+                int index = rnd.Next(0, str.Length);
                 city += str[index];
             }
             return city;

@@ -38,6 +38,7 @@ namespace Forensic.Common
             item.DocGUID = System.Guid.Parse(guid);
             item.Titolo = Titolo;
             item.DataAcquisto = DataAcquisto;
+            item.DataUDownload = DataDownload;
             item.Id_Account = 1;
             item.Importo = Importo;
             item.Nome = FileName;
