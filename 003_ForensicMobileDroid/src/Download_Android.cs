@@ -83,7 +83,7 @@ namespace ForensicMobile.Droid
                 if (File.Exists(destinationFile))
                     File.Delete(destinationFile);
 
-                using (var stream = Forms.Context.OpenFileOutput(file.Nome, Android.Content.FileCreationMode.WorldReadable))
+                using (var stream = Forms.Context.OpenFileOutput(file.Nome, Android.Content.FileCreationMode.Private))
                 {
                     stream.Write(filestream, 0, filestream.Length);
                     stream.Flush();
@@ -105,11 +105,12 @@ namespace ForensicMobile.Droid
             if (!TryGetDestination(file.Nome, out destinationFile))
                 return;
 
-            Android.Net.Uri uri = Android.Net.Uri.Parse("file:///" + destinationFile);
+            // The file stays private: the viewer gets a content:// address and the right to read it.
+            Android.Net.Uri uri = Android.Support.V4.Content.FileProvider.GetUriForFile(Forms.Context, Forms.Context.PackageName + ".fileprovider", new Java.IO.File(destinationFile));
 
             Intent intent = new Intent(Intent.ActionView);
             intent.SetDataAndType(uri, "application/pdf");
-            intent.SetFlags(ActivityFlags.ClearWhenTaskReset | ActivityFlags.NewTask);
+            intent.SetFlags(ActivityFlags.ClearWhenTaskReset | ActivityFlags.NewTask | ActivityFlags.GrantReadUriPermission);
             try
             {
                 Forms.Context.StartActivity(intent);

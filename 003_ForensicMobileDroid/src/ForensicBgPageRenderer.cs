@@ -30,6 +30,9 @@ namespace ForensicMobile.Droid
 
             // get control instance
             ForensicBgPage page = e.NewElement as ForensicBgPage;
+            // No new element when the page is removed: nothing to draw.
+            if (page == null)
+                return;
 
             if (page.ImageName.StartsWith("splash"))
             {

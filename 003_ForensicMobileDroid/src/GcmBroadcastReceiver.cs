@@ -62,7 +62,15 @@ namespace ForensicMobile.Droid
 
         private void endRegistrationNotify(IAsyncResult result)
         {
-            HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse;
+            try
+            {
+                using (HttpWebResponse response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
+                {
+                }
+            }
+            catch
+            {
+            }
         }
 
         protected override void OnUnRegistered(Context context, string registrationId)

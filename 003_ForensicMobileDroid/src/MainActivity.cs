@@ -98,10 +98,19 @@ namespace ForensicMobile.Droid
         private void endRegistrationNotify(IAsyncResult result)
         {
             // The request travels in AsyncState, so it is read back from there to finish the call.
-            var response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse;
-            if (response != null)
+            // A refused or failed notice is dropped too, so it never interrupts the app.
+            try
             {
-                // Nothing to do.
+                using (var response = (result.AsyncState as HttpWebRequest).EndGetResponse(result) as HttpWebResponse)
+                {
+                    if (response != null)
+                    {
+                        // Nothing to do.
+                    }
+                }
+            }
+            catch
+            {
             }
         }
     }

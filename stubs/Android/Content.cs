@@ -19,14 +19,22 @@ namespace Android.Content
 
         public Res.Resources Resources { get; } = new Res.Resources();
 
-        /// <summary>The app's files folder: the user's Personal folder here, as on Android.</summary>
+        public string PackageName => "forensicApp";
+
+        /// <summary>The app's files folder: the user's Personal folder here, as on Android. Like
+        /// Android 7 and later, it refuses to make a file that every app can read.</summary>
         public Stream OpenFileOutput(string name, FileCreationMode mode)
         {
+            if (mode == FileCreationMode.WorldReadable)
+                throw new System.Security.SecurityException("MODE_WORLD_READABLE no longer supported");
             return File.Create(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), name));
         }
 
         public void StartActivity(Intent intent)
         {
+            // Android 7 and later let no file:// address leave the app.
+            if (intent.Data != null && intent.Data.ToString().StartsWith("file://"))
+                throw new FileUriExposedException(intent.Data + " exposed beyond app through Intent.getData()");
             if (intent.Action == Intent.ActionView && !Host.PdfViewerInstalled)
                 throw new ActivityNotFoundException("No Activity found to handle " + intent.Action);
             lock (Started)
@@ -89,6 +97,7 @@ namespace Android.Content
     [Flags]
     public enum ActivityFlags
     {
+        GrantReadUriPermission = 0x1,
         ClearWhenTaskReset = 0x80000,
         NewTask = 0x10000000
     }

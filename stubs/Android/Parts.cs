@@ -14,6 +14,38 @@ namespace Android.OS
 
         public void PutString(string key, string value) => values[key] = value;
     }
+
+    public class FileUriExposedException : Exception
+    {
+        public FileUriExposedException(string message) : base(message) { }
+    }
+}
+
+namespace Java.IO
+{
+    public class File
+    {
+        public File(string path) { AbsolutePath = System.IO.Path.GetFullPath(path); }
+
+        public string AbsolutePath { get; }
+    }
+}
+
+namespace Android.Support.V4.Content
+{
+    /// <summary>Gives other apps a content:// address for a file in the app's files folder, the
+    /// "files" root of the provider in the manifest.</summary>
+    public class FileProvider
+    {
+        public static Net.Uri GetUriForFile(Context context, string authority, Java.IO.File file)
+        {
+            string root = System.IO.Path.GetFullPath(Environment.GetFolderPath(Environment.SpecialFolder.Personal));
+            string relative = System.IO.Path.GetRelativePath(root, file.AbsolutePath);
+            if (relative.StartsWith("..") || System.IO.Path.IsPathRooted(relative))
+                throw new ArgumentException("Failed to find configured root that contains " + file.AbsolutePath);
+            return Net.Uri.Parse($"content://{authority}/files/{relative.Replace(System.IO.Path.DirectorySeparatorChar, '/')}");
+        }
+    }
 }
 
 namespace Android.Runtime

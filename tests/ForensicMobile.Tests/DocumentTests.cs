@@ -142,7 +142,8 @@ namespace ForensicMobile.Tests
 
             Tap(list, 1);
             Assert.True(Host.WaitFor(() => Context.Started.Count > 0 && Context.Started.Last().Data.ToString().EndsWith("/digital-evidence.pdf")));
-            Assert.Equal((Intent.ActionView, "application/pdf"), (Context.Started.Last().Action, Context.Started.Last().Type));
+            Assert.StartsWith("content://", Context.Started.Last().Data.ToString());
+            Assert.Equal((Intent.ActionView, "application/pdf", true), (Context.Started.Last().Action, Context.Started.Last().Type, Context.Started.Last().Flags.HasFlag(ActivityFlags.GrantReadUriPermission)));
             Host.PdfViewerInstalled = false;
             Tap(list, 1);
             Host.PdfViewerInstalled = true;

@@ -15,6 +15,7 @@ namespace ForensicMobile.Tests
 
             var home = Assert.IsType<HomePage>(TestApp.MainPage);
             Assert.Equal(Resource.Drawable.defaultscreen, Host.Run(() => Platform.GetRenderer(home).Background.Id));
+            Host.Run(() => Platform.GetRenderer(home).SetElement(null));
             Assert.True(Host.WaitFor(() => GcmClient.GetRegistrationId(activity) != ""));
             Assert.True(Host.WaitFor(() => TestApp.Server.Registrations.Contains(GcmClient.GetRegistrationId(activity))));
         }
