@@ -7,6 +7,7 @@ using Xamarin.Forms;
 using Forensic.Common;
 using Newtonsoft.Json;
 using System.Net;
+using System.IO;
 
 namespace ForensicMobile
 {
@@ -88,10 +89,14 @@ namespace ForensicMobile
 
                 if (request.EndGetResponse(result) is HttpWebResponse response)
                 {
-                    // Sized from the reported ContentLength and read with a single Read call.
-                    byte[] buffer = new byte[response.ContentLength];
-                    response.GetResponseStream().Read(buffer, 0, buffer.Length);
-                    string jsonResponse = Encoding.UTF8.GetString(buffer, 0, buffer.Length);
+                    // Read to the end: a chunked reply reports no length, and a reply may come in
+                    // several reads.
+                    string jsonResponse;
+                    using (response)
+                    using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+                    {
+                        jsonResponse = reader.ReadToEnd();
+                    }
 
                     ApiResult<string> result1 = JsonConvert.DeserializeObject<ApiResult<string>>(jsonResponse);
 

@@ -93,6 +93,7 @@ namespace ForensicMobile
 				if (httpResponse != null)
 				{
 					var jsonString = new StreamReader(httpResponse.GetResponseStream(), System.Text.Encoding.UTF8).ReadToEnd();
+					httpResponse.Close();
 
 					ApiResult<DocumentoXAccount> jsonData = JsonConvert.DeserializeObject<ApiResult<DocumentoXAccount>> (jsonString);
 
@@ -101,11 +102,11 @@ namespace ForensicMobile
 						var doc = jsonData.Object;
 						if (doc != null)
 						{
-							// Replacing the binding context swaps the document that docDetail and
-							// canDownload read.
-							BindingContext = doc;
+							// On the main thread, replacing the binding context swaps the document that
+							// docDetail and canDownload read.
 							Device.BeginInvokeOnMainThread(() =>
 							{	
+								BindingContext = doc;
 								refreshButton();
 							});
 						}
@@ -174,6 +175,7 @@ namespace ForensicMobile
 				if (httpResponse != null)
 				{
 					var jsonString = new StreamReader(httpResponse.GetResponseStream(), System.Text.Encoding.UTF8).ReadToEnd();
+					httpResponse.Close();
 
 					ApiResult<string> jsonData = JsonConvert.DeserializeObject<ApiResult<string>> (jsonString);
 
@@ -235,6 +237,8 @@ namespace ForensicMobile
 				// Dismissing the sheet returns something other than "Overwrite", which also skips
 				// the download.
 				if (answer != "Overwrite") downloadFile = false;
+				// Nothing is downloaded then, so the button is usable again.
+				if (!downloadFile) btnDownload.IsEnabled = true;
 			}
 
 			if (downloadFile)

@@ -59,13 +59,14 @@ namespace ForensicMobile
 
             try
             {
-                pageCurrent++;
-                HttpWebRequest reqDocList = Utils.GetApiDocumentsRequest(pageCurrent, itemsPerPage);
+                HttpWebRequest reqDocList = Utils.GetApiDocumentsRequest(pageCurrent + 1, itemsPerPage);
                 reqDocList.BeginGetResponse(new AsyncCallback(onEndGetData), (object)reqDocList);
             }
             catch
             {
                 OnErrorOccurred("Unable to load documents.");
+                IsBusy = false;
+                LoadDocsCommand.ChangeCanExecute();
             }
         }
 
@@ -91,7 +92,7 @@ namespace ForensicMobile
                     if (resultObj.ApiMessageType != "ERROR")
                     {
                         List<DocumentoXAccount> docList = resultObj.Object;
-                        HideLoadingAndDataBind(docList);
+                        Device.BeginInvokeOnMainThread(() => HideLoadingAndDataBind(docList));
                     }
                     else
                     {
@@ -106,17 +107,22 @@ namespace ForensicMobile
             }
             catch (Exception ex)
             {
-                OnErrorOccurred(ex.Message);
+                Device.BeginInvokeOnMainThread(() => OnErrorOccurred(ex.Message));
             }
             finally
             {
-                IsBusy = false;
-                LoadDocsCommand.ChangeCanExecute();
+                // After the page or the error, on the main thread, where the list is bound.
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    IsBusy = false;
+                    LoadDocsCommand.ChangeCanExecute();
+                });
             }
         }
                 
         private void HideLoadingAndDataBind(List<DocumentoXAccount> list)
         {
+            pageCurrent++;
             if (list != null)
             {
                 foreach (DocumentoXAccount d in list)

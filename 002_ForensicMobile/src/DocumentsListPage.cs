@@ -69,11 +69,13 @@ namespace ForensicMobile
 
             ViewModel.LoadDocsCommand.Execute(null);
         }
-        //automatic download here
+        //automatic download here, of the first page only: coming back keeps the list as it is
         protected override void OnAppearing()
         {
             base.OnAppearing();
             if (ViewModel == null)
+                return;
+            if (ViewModel.Documents.Count > 0)
                 return;
             if (ViewModel.CanLoadMore == false)
                 return;

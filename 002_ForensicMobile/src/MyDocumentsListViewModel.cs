@@ -65,19 +65,17 @@ namespace ForensicMobile
             try
             {
                 // Pages are 1-based: after SetFirstPage sets 0, the first request asks for page 1.
-                this.pageCurrent += 1;
-                var request = Utils.GetApiDocumentsRequest(this.pageCurrent, MyDocumentsListViewModel.itemsPerPage);
+                var request = Utils.GetApiDocumentsRequest(this.pageCurrent + 1, MyDocumentsListViewModel.itemsPerPage);
                 // Only starts the request. The response arrives later in onEndGetData, so IsBusy
-                // is cleared below before any data has come back.
+                // stays set until the page or the error is handled on the main thread.
                 request.BeginGetResponse(new AsyncCallback(this.onEndGetData), request);
             }
             catch
             {
                 this.OnErrorOccurred("Unable to load documents.");
+                this.IsBusy = false;
+                this.LoadDocsCommand.ChangeCanExecute();
             }
-
-            this.IsBusy = false;
-            this.LoadDocsCommand.ChangeCanExecute();
         }
 
 
@@ -104,7 +102,7 @@ namespace ForensicMobile
                     if (dl.ApiMessageType != "ERROR")
                     {
                         var list = dl.Object;
-                        this.HideLoadingAndDataBind(list);
+                        Device.BeginInvokeOnMainThread(() => this.HideLoadingAndDataBind(list));
                     }
                     else
                     {
@@ -118,7 +116,12 @@ namespace ForensicMobile
             }
             catch (Exception ex)
             {
-                this.OnErrorOccurred(ex.Message);
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    this.IsBusy = false;
+                    this.LoadDocsCommand.ChangeCanExecute();
+                    this.OnErrorOccurred(ex.Message);
+                });
             }
             finally
             {
@@ -134,6 +137,11 @@ namespace ForensicMobile
         /// <param name="list">Lista de documentos.</param>
         private void HideLoadingAndDataBind(List<DocumentoXAccount> list)
         {
+            // Runs on the main thread once the page is in, so the next one may be asked for.
+            this.pageCurrent += 1;
+            this.IsBusy = false;
+            this.LoadDocsCommand.ChangeCanExecute();
+
             if (list != null)
             {
                 foreach (var doc in list)

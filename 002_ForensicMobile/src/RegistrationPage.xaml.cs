@@ -1,6 +1,7 @@
 using Forensic.Common;
 using Newtonsoft.Json;
 using System;
+using System.IO;
 using System.Net;
 using System.Text;
 using System.Threading.Tasks;
@@ -56,16 +57,14 @@ namespace ForensicMobile
 
 				if (response != null)
 				{
-					var dataBuffer = new byte[response.ContentLength];
-
-					var stream = response.GetResponseStream();
-					int totalRead = 0, read;
-					// A single Read may return fewer bytes than asked, so loop until the buffer is
-					// full or the stream ends; only totalRead bytes are decoded.
-					while (totalRead < dataBuffer.Length && (read = stream.Read(dataBuffer, totalRead, dataBuffer.Length - totalRead)) > 0)
-						totalRead += read;
-
-					var sJson = Encoding.UTF8.GetString(dataBuffer, 0, totalRead);
+					// Read to the end: a chunked reply reports no length, and a reply may come in
+					// several reads.
+					string sJson;
+					using (response)
+					using (var reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+					{
+						sJson = reader.ReadToEnd();
+					}
 
 					var result2 = JsonConvert.DeserializeObject<ApiResult<Customer>>(sJson);
 

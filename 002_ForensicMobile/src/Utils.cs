@@ -89,6 +89,7 @@ namespace ForensicMobile
                 Stream myreqstream = myReq.EndGetRequestStream(result);
                 myreqstream.Write(jsonEncoded, 0, jsonEncoded.Length);
                 myreqstream.Flush();
+                myreqstream.Close();
             OnRequestCompleted(new RequestEventsArgs(myReq));
         }
 
@@ -136,6 +137,7 @@ namespace ForensicMobile
             Stream myreqstream = myReq.EndGetRequestStream(result);
             myreqstream.Write(jsonEncoded, 0, jsonEncoded.Length);
             myreqstream.Flush();
+            myreqstream.Close();
             OnRequestCompleted(new RequestEventsArgs(myReq));
         }
 

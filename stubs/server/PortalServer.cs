@@ -28,6 +28,9 @@ namespace Forensic.Server
         readonly List<Account> accounts = new List<Account>();
         readonly HttpListener listener = new HttpListener();
 
+        /// <summary>For a test's own call: replies go in chunks with no length, as a server may send them.</summary>
+        public bool Chunked { get; set; }
+
         /// <summary>The devices' push registration ids.</summary>
         public HashSet<string> Registrations { get; } = new HashSet<string>();
 
@@ -184,16 +187,19 @@ namespace Forensic.Server
             };
         }
 
-        static void Reply(HttpListenerResponse resp, ApiResult result, HttpStatusCode status = HttpStatusCode.OK)
+        void Reply(HttpListenerResponse resp, ApiResult result, HttpStatusCode status = HttpStatusCode.OK)
         {
             Send(resp, Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(result)), "application/json", status);
         }
 
-        static void Send(HttpListenerResponse resp, byte[] data, string contentType, HttpStatusCode status)
+        void Send(HttpListenerResponse resp, byte[] data, string contentType, HttpStatusCode status)
         {
             resp.StatusCode = (int)status;
             resp.ContentType = contentType;
-            resp.ContentLength64 = data.Length;
+            if (Chunked)
+                resp.SendChunked = true;
+            else
+                resp.ContentLength64 = data.Length;
             resp.OutputStream.Write(data, 0, data.Length);
             resp.Close();
         }

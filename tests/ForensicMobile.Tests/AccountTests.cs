@@ -28,8 +28,16 @@ namespace ForensicMobile.Tests
             Assert.Same(page, MainPage);
 
             Type(page, "cognome", "Lovelace");
-            Click(Named<Button>(page, "btn"));
-            Assert.True(Host.WaitFor(() => Application.Current.MainPage is ConfirmPage));
+            Server.Chunked = true;
+            try
+            {
+                Click(Named<Button>(page, "btn"));
+                Assert.True(Host.WaitFor(() => Application.Current.MainPage is ConfirmPage));
+            }
+            finally
+            {
+                Server.Chunked = false;
+            }
             var user = Db.GetUserData();
             Assert.Equal(("Ada", "Lovelace", 1), (user.Nome, user.Cognome, user.Stato));
             Assert.Equal(8, Server.CodeSentTo("ada@example.org").Length);
@@ -51,8 +59,16 @@ namespace ForensicMobile.Tests
             Assert.Equal(1, Db.GetUserData().Stato);
 
             Type(confirm, "confirmEntry", Server.CodeSentTo("bea@example.org"));
-            Click(send);
-            Assert.True(Host.WaitFor(() => Application.Current.MainPage is AppMasterPage));
+            Server.Chunked = true;
+            try
+            {
+                Click(send);
+                Assert.True(Host.WaitFor(() => Application.Current.MainPage is AppMasterPage));
+            }
+            finally
+            {
+                Server.Chunked = false;
+            }
             var user = Db.GetUserData();
             Assert.Equal(2, user.Stato);
             Assert.Matches("^[0-9a-f]{32}$", user.Token);

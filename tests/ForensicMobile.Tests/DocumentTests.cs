@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Android;
 using Android.Content;
 using Android.Widget;
@@ -50,6 +51,8 @@ namespace ForensicMobile.Tests
             var list = List(page);
             Assert.True(Host.WaitFor(() => Items<DocumentoXAccount>(list).Count == 5));
             Assert.Equal(new[] { "Free", "€ 19.90" }, Items<DocumentoXAccount>(list).Take(2).Select(d => d.ImportoText));
+            bool offMain = false;
+            Host.Run(() => ((DocumentListViewModel)page.BindingContext).Documents.CollectionChanged += (s, e) => offMain |= Thread.CurrentThread != Host.MainThread);
 
             Click(Named<Button>(page, "btnLoadMore"));
             Assert.True(Host.WaitFor(() => Items<DocumentoXAccount>(list).Count == 6));
@@ -59,17 +62,25 @@ namespace ForensicMobile.Tests
             Toolbar(page, "Refresh");
             Assert.True(Host.WaitFor(() => Items<DocumentoXAccount>(list).Count == 5));
             Assert.Equal(Server.Catalogue.Take(5).Select(d => d.Titolo), Items<DocumentoXAccount>(list).Select(d => d.Titolo));
+            Assert.False(offMain);
         }
 
         [Fact]
-        public void AServerErrorOnTheListShowsAnAlert()
+        public void AServerErrorOnTheListShowsAnAlertAndLoadingAgainAsksForTheSamePage()
         {
-            SignIn();
+            string token = SignIn();
             var user = Db.GetUserData();
             user.Token = "expired";
             Db.SetUserData(user);
             OpenMenu("All Documents");
             Assert.True(Host.WaitFor(() => Shown("[alert] Error: Invalid token")));
+
+            user.Token = token;
+            Db.SetUserData(user);
+            var list = List(Top);
+            Click(Named<Button>(Top, "btnLoadMore"));
+            Assert.True(Host.WaitFor(() => Items<DocumentoXAccount>(list).Count == 5));
+            Assert.Equal(Server.Catalogue.Take(5).Select(d => d.Titolo), Items<DocumentoXAccount>(list).Select(d => d.Titolo));
         }
 
         [Fact]
@@ -104,6 +115,8 @@ namespace ForensicMobile.Tests
             var details = OpenDetails("Crime scene handbook");
             var button = Named<DownloadButton>(details, "btnDownload");
             Assert.Equal("paypal_checkout.png", Host.Run(() => button.ImageName));
+            bool offMain = false;
+            Host.Run(() => details.BindingContextChanged += (s, e) => offMain |= Thread.CurrentThread != Host.MainThread);
 
             void PayAndReturn()
             {
@@ -122,6 +135,7 @@ namespace ForensicMobile.Tests
             Server.RecordPurchase(token, Server.Catalogue.First(d => d.Titolo == "Crime scene handbook").DocGUID);
             PayAndReturn();
             Assert.True(Host.WaitFor(() => button.Text == "Download" && button.ImageName == ""));
+            Assert.False(offMain);
         }
 
         [Fact]
@@ -135,9 +149,14 @@ namespace ForensicMobile.Tests
             OpenMenu("My Documents");
             var page = Top;
             var list = List(page);
+            bool offMain = false;
+            Host.Run(() => ((MyDocumentsListViewModel)page.BindingContext).Documents.CollectionChanged += (s, e) => offMain |= Thread.CurrentThread != Host.MainThread);
 
             Toolbar(page, "Refresh");
+            Toolbar(page, "Refresh");
             Assert.True(Host.WaitFor(() => Items<UIUserFile>(list).Count == 2));
+            Assert.False(Host.WaitFor(() => Items<UIUserFile>(list).Count > 2, 500));
+            Assert.False(offMain);
             Assert.Equal(new[] { "Ballistics manual", "Digital evidence" }, Items<UIUserFile>(list).Select(f => f.Titolo));
 
             Tap(list, 1);
