@@ -236,9 +236,12 @@ namespace ForensicMobile
 				string answer = await DisplayActionSheet("File already exists", null, "Cancel", "Overwrite");
 				// Dismissing the sheet returns something other than "Overwrite", which also skips
 				// the download.
-				if (answer != "Overwrite") downloadFile = false;
-				// Nothing is downloaded then, so the button is usable again.
-				if (!downloadFile) btnDownload.IsEnabled = true;
+				if (answer != "Overwrite")
+				{
+					downloadFile = false;
+					// Nothing is downloaded then, so the button is usable again.
+					btnDownload.IsEnabled = true;
+				}
 			}
 
 			if (downloadFile)
