@@ -53,7 +53,7 @@ namespace ForensicMobile.Droid
             error = null;
             try
             {
-                string URL = string.Format("{0}/{1}?token={2}&id={3}", Utils.GetApiBaseUrl(), "docs", WebUtility.UrlEncode(Utils.Token()), file.DocGUID.ToString());
+                string URL = string.Format("{0}/{1}?token={2}&id={3}", Utils.GetApiBaseUrl(), ApiBaseCall.DOCUMENTS, WebUtility.UrlEncode(Utils.Token()), file.DocGUID.ToString());
 
                 using (WebClient webClient = new WebClient())
                 {

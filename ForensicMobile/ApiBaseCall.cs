@@ -7,7 +7,7 @@ namespace ForensicMobile
 	{	
 		public const string DOCUMENTS = "docs";
 		public const string CUSTOMER = "customer";
-		public const string CUSTOMER_HELPER = "confirm";
+		public const string CONFIRM = "confirm";
 		public const string NOTIFICATION = "notification";
 	}
 }

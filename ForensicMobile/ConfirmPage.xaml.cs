@@ -59,7 +59,7 @@ namespace ForensicMobile
                     // show loading page
                     await Navigation.PushModalAsync(new LoadingPage("Please, wait", "Loading...")).ContinueWith((t) =>
                     {
-                        u.BeginCustomerApiRequest("confirm", "POST", c);
+                        u.BeginCustomerApiRequest(ApiBaseCall.CONFIRM, ApiMethod.POST, c);
                     });
                 });
             }
@@ -102,7 +102,7 @@ namespace ForensicMobile
 
                     // Any message type other than "ERROR" counts as success, with Object holding
                     // the token.
-                    if (result1.ApiMessageType != "ERROR")
+                    if (result1.ApiMessageType != ApiMessageType.ERROR)
                     {
                         string token = result1.Object;
 
@@ -110,7 +110,7 @@ namespace ForensicMobile
                         UserData user = dbm.GetUserData();
 
                         user.Token = token;
-                        user.Stato = 2;
+                        user.Stato = (int)UserStato.Attivo;
 
                         dbm.SetUserData(user);
 

@@ -76,7 +76,7 @@ namespace ForensicMobile
 		{
 			if (docDetail.Id_Account <= 0)
 			{
-				HttpWebRequest req = Utils.GetApiRequest (ApiBaseCall.CUSTOMER_HELPER, ApiMethod.GET, docDetail.DocGUID.ToString());
+				HttpWebRequest req = Utils.GetApiRequest (ApiBaseCall.CONFIRM, ApiMethod.GET, docDetail.DocGUID.ToString());
 				req.BeginGetResponse (new AsyncCallback (onEndGetData), req);
 			}
 		}
@@ -97,7 +97,7 @@ namespace ForensicMobile
 
 					ApiResult<DocumentoXAccount> jsonData = JsonConvert.DeserializeObject<ApiResult<DocumentoXAccount>> (jsonString);
 
-					if(jsonData.ApiMessageType != "ERROR")
+					if(jsonData.ApiMessageType != ApiMessageType.ERROR)
 					{
 						var doc = jsonData.Object;
 						if (doc != null)
@@ -179,7 +179,7 @@ namespace ForensicMobile
 
 					ApiResult<string> jsonData = JsonConvert.DeserializeObject<ApiResult<string>> (jsonString);
 
-					if(jsonData.ApiMessageType != "ERROR")
+					if(jsonData.ApiMessageType != ApiMessageType.ERROR)
 					{
 						var ppToken = jsonData.Object;
 						Device.BeginInvokeOnMainThread(() =>

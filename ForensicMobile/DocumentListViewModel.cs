@@ -89,7 +89,7 @@ namespace ForensicMobile
                     }
                     // display results, need to deserialize JSON string & model
                     ApiResult<List<DocumentoXAccount>> resultObj = JsonConvert.DeserializeObject<ApiResult<List<DocumentoXAccount>>>(json);
-                    if (resultObj.ApiMessageType != "ERROR")
+                    if (resultObj.ApiMessageType != ApiMessageType.ERROR)
                     {
                         List<DocumentoXAccount> docList = resultObj.Object;
                         Device.BeginInvokeOnMainThread(() => HideLoadingAndDataBind(docList));

@@ -99,7 +99,7 @@ namespace ForensicMobile
                     }
                     var dl = JsonConvert.DeserializeObject<ApiResult<List<DocumentoXAccount>>>(strJson);
 
-                    if (dl.ApiMessageType != "ERROR")
+                    if (dl.ApiMessageType != ApiMessageType.ERROR)
                     {
                         var list = dl.Object;
                         Device.BeginInvokeOnMainThread(() => this.HideLoadingAndDataBind(list));

@@ -37,7 +37,7 @@ namespace ForensicMobile
 				// before it is subscribed.
 				u.RequestCompleted += onEndGetRequest;
 
-				u.BeginCustomerApiRequest("customer","POST",ViewModel);			
+				u.BeginCustomerApiRequest(ApiBaseCall.CUSTOMER,ApiMethod.POST,ViewModel);			
 
 				await this.Navigation.PushModalAsync(new LoadingPage("Please, wait","Loading..."));
 			}
@@ -68,7 +68,7 @@ namespace ForensicMobile
 
 					var result2 = JsonConvert.DeserializeObject<ApiResult<Customer>>(sJson);
 
-					if (result2.ApiMessageType != "ERROR")
+					if (result2.ApiMessageType != ApiMessageType.ERROR)
 					{
 						var c = result2.Object;
 
@@ -76,7 +76,7 @@ namespace ForensicMobile
 						var user = db.GetUserData();
 						user.Cognome = c.Cognome;
 						user.Nome = c.Nome;
-						user.Stato = 1;
+						user.Stato = (int)UserStato.Registrato;
 						db.SetUserData(user);
 
 						// UI work must be marshalled back to the main thread.

@@ -116,9 +116,9 @@ namespace ForensicMobile
         /// </summary>
         public void UpdateDeviceRegistration(NotificationInfo nInfo)
         {
-            string url = string.Format("{0}/{1}", GetApiBaseUrl(), "notification");
+            string url = string.Format("{0}/{1}", GetApiBaseUrl(), ApiBaseCall.NOTIFICATION);
             HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(url);
-            request.Method = "POST";
+            request.Method = ApiMethod.POST;
             request.ContentType = "application/json";
             object[] state = new object[2];
             state[0] = request;
@@ -170,10 +170,10 @@ namespace ForensicMobile
         public static HttpWebRequest GetApiDocumentsRequest(int page, int limit)
         {
             string tok = Token();
-            string url = string.Format("{0}/{1}?token={2}&page={3}&limit={4}", GetApiBaseUrl(),"docs", WebUtility.UrlEncode(tok),page,limit);
+            string url = string.Format("{0}/{1}?token={2}&page={3}&limit={4}", GetApiBaseUrl(),ApiBaseCall.DOCUMENTS, WebUtility.UrlEncode(tok),page,limit);
             
             HttpWebRequest request = WebRequest.CreateHttp(url);
-            request.Method = "GET";
+            request.Method = ApiMethod.GET;
             return request;
         }
     }
