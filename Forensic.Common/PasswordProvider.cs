@@ -13,40 +13,40 @@ namespace Forensic.Common
     {
         public static string GeneraPassword()
         {
-            string city = string.Empty;
+            string password = string.Empty;
             string str = "ABCDEFGHILMNOPQRSTUVZXYJKW0123456789abcdefghilmnopqrstuvzxyjkw";
 
             SecureRandom rnd = new SecureRandom();
-            for (int I = 0; I < 8; I++)
+            for (int i = 0; i < 8; i++)
             {
 
                 int index = rnd.Next(0, str.Length);
-                city += str[index];
+                password += str[index];
             }
-            return city;
+            return password;
         }
         public static string Encrypt(string text)
         {
             string key = "REPLACE_WITH_KEY";
-            var passwordHash = BouncyCastleCrypto(true, Encoding.UTF8.GetBytes(text), key);
+            var encrypted = BouncyCastleCrypto(true, Encoding.UTF8.GetBytes(text), key);
 
-            return Convert.ToBase64String(passwordHash);
+            return Convert.ToBase64String(encrypted);
 
         }
         public static string Decrypt(string text)
         {
             string key = "REPLACE_WITH_KEY";
 
-            var passwordHash = BouncyCastleCrypto(false, Convert.FromBase64String(text), key);
-            return Encoding.UTF8.GetString(passwordHash, 0, passwordHash.Length);
+            var decrypted = BouncyCastleCrypto(false, Convert.FromBase64String(text), key);
+            return Encoding.UTF8.GetString(decrypted, 0, decrypted.Length);
         }
 
         private static byte[] BouncyCastleCrypto(bool forEncrypt, byte[] input, string key)
         {
             PaddedBufferedBlockCipher cipher = new PaddedBufferedBlockCipher(new AesEngine());
-            var inputBytes = Encoding.UTF8.GetBytes(key);
+            var keyBytes = Encoding.UTF8.GetBytes(key);
 
-            cipher.Init(forEncrypt, new KeyParameter(inputBytes));
+            cipher.Init(forEncrypt, new KeyParameter(keyBytes));
             return cipher.DoFinal(input);
         }
     }

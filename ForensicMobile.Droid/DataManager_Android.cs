@@ -117,11 +117,11 @@ namespace ForensicMobile.Droid
             try
             {
                 database.DeleteAll<UserFile>();
-                foreach (var series in list)
+                foreach (var doc in list)
                 {
-                    if (series.Id_Account > 0)
+                    if (doc.Id_Account > 0)
                     {
-                        var file = new UserFile(series);
+                        var file = new UserFile(doc);
                         database.Insert(file);
                         UIUserFile uifile = new UIUserFile { Importo = file.Importo, Titolo = file.Titolo, DataAcquisto = file.DataAcquisto, DataDownload = file.DataDownload, FileName = file.FileName };
                         files.Add(uifile);

@@ -122,11 +122,11 @@ namespace ForensicMobile.Droid
             var pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.UpdateCurrent);
             notificationBuilder.SetContentIntent(pendingIntent);
 
-            Notification _noti = notificationBuilder.Build();
+            Notification notification = notificationBuilder.Build();
 
             var notificationManager = (NotificationManager)GetSystemService(Context.NotificationService);
 
-            notificationManager.Notify(1, _noti);
+            notificationManager.Notify(1, notification);
         }
     }
 }

@@ -98,13 +98,13 @@ namespace ForensicMobile
                         jsonResponse = reader.ReadToEnd();
                     }
 
-                    ApiResult<string> result1 = JsonConvert.DeserializeObject<ApiResult<string>>(jsonResponse);
+                    ApiResult<string> apiResult = JsonConvert.DeserializeObject<ApiResult<string>>(jsonResponse);
 
                     // Any message type other than "ERROR" counts as success, with Object holding
                     // the token.
-                    if (result1.ApiMessageType != ApiMessageType.ERROR)
+                    if (apiResult.ApiMessageType != ApiMessageType.ERROR)
                     {
-                        string token = result1.Object;
+                        string token = apiResult.Object;
 
                         IDbManager dbm = DependencyService.Get<IDbManager>();
                         UserData user = dbm.GetUserData();
@@ -123,7 +123,7 @@ namespace ForensicMobile
                     {
                         // The server message is not shown; every failure gets the same generic
                         // alert.
-                        throw new Exception(result1.Message);
+                        throw new Exception(apiResult.Message);
                     }
                 }
                 else

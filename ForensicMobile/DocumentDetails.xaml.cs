@@ -95,11 +95,11 @@ namespace ForensicMobile
 					var jsonString = new StreamReader(httpResponse.GetResponseStream(), System.Text.Encoding.UTF8).ReadToEnd();
 					httpResponse.Close();
 
-					ApiResult<DocumentoXAccount> jsonData = JsonConvert.DeserializeObject<ApiResult<DocumentoXAccount>> (jsonString);
+					ApiResult<DocumentoXAccount> apiResult = JsonConvert.DeserializeObject<ApiResult<DocumentoXAccount>> (jsonString);
 
-					if(jsonData.ApiMessageType != ApiMessageType.ERROR)
+					if(apiResult.ApiMessageType != ApiMessageType.ERROR)
 					{
-						var doc = jsonData.Object;
+						var doc = apiResult.Object;
 						if (doc != null)
 						{
 							// On the main thread, replacing the binding context swaps the document that
@@ -113,7 +113,7 @@ namespace ForensicMobile
 					}
 					else
 					{
-						throw new Exception(jsonData.Message);
+						throw new Exception(apiResult.Message);
 					}
 				}
 				else
@@ -177,11 +177,11 @@ namespace ForensicMobile
 					var jsonString = new StreamReader(httpResponse.GetResponseStream(), System.Text.Encoding.UTF8).ReadToEnd();
 					httpResponse.Close();
 
-					ApiResult<string> jsonData = JsonConvert.DeserializeObject<ApiResult<string>> (jsonString);
+					ApiResult<string> apiResult = JsonConvert.DeserializeObject<ApiResult<string>> (jsonString);
 
-					if(jsonData.ApiMessageType != ApiMessageType.ERROR)
+					if(apiResult.ApiMessageType != ApiMessageType.ERROR)
 					{
-						var ppToken = jsonData.Object;
+						var ppToken = apiResult.Object;
 						Device.BeginInvokeOnMainThread(() =>
 						{	
 							Navigation.PushAsync(new PurchasePage(docDetail, ppToken));
@@ -189,7 +189,7 @@ namespace ForensicMobile
 					}
 					else
 					{
-						throw new Exception(jsonData.Message);
+						throw new Exception(apiResult.Message);
 					}
 				}
 			}
@@ -265,8 +265,8 @@ namespace ForensicMobile
 									{
 										// Recording the document locally is best effort; a failure
 										// here still reports the download as saved.
-										var _IDbManager = DependencyService.Get<IDbManager>();
-										_IDbManager.InsertFile(new UserFile(docDetail));
+										var dbManager = DependencyService.Get<IDbManager>();
+										dbManager.InsertFile(new UserFile(docDetail));
 									}
 									catch {}
 									// Fine aggiunta documento

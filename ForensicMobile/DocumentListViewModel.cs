@@ -88,15 +88,15 @@ namespace ForensicMobile
                         json = reader.ReadToEnd();
                     }
                     // display results, need to deserialize JSON string & model
-                    ApiResult<List<DocumentoXAccount>> resultObj = JsonConvert.DeserializeObject<ApiResult<List<DocumentoXAccount>>>(json);
-                    if (resultObj.ApiMessageType != ApiMessageType.ERROR)
+                    ApiResult<List<DocumentoXAccount>> apiResult = JsonConvert.DeserializeObject<ApiResult<List<DocumentoXAccount>>>(json);
+                    if (apiResult.ApiMessageType != ApiMessageType.ERROR)
                     {
-                        List<DocumentoXAccount> docList = resultObj.Object;
+                        List<DocumentoXAccount> docList = apiResult.Object;
                         Device.BeginInvokeOnMainThread(() => HideLoadingAndDataBind(docList));
                     }
                     else
                     {
-                        throw new Exception(resultObj.Message);
+                        throw new Exception(apiResult.Message);
                     }
                 }
                 else

@@ -97,16 +97,16 @@ namespace ForensicMobile
                     {
                         strJson = reader.ReadToEnd();
                     }
-                    var dl = JsonConvert.DeserializeObject<ApiResult<List<DocumentoXAccount>>>(strJson);
+                    var apiResult = JsonConvert.DeserializeObject<ApiResult<List<DocumentoXAccount>>>(strJson);
 
-                    if (dl.ApiMessageType != ApiMessageType.ERROR)
+                    if (apiResult.ApiMessageType != ApiMessageType.ERROR)
                     {
-                        var list = dl.Object;
+                        var list = apiResult.Object;
                         Device.BeginInvokeOnMainThread(() => this.HideLoadingAndDataBind(list));
                     }
                     else
                     {
-                        throw new Exception(dl.Message);
+                        throw new Exception(apiResult.Message);
                     }
                 }
                 else

@@ -66,11 +66,11 @@ namespace ForensicMobile
 						sJson = reader.ReadToEnd();
 					}
 
-					var result2 = JsonConvert.DeserializeObject<ApiResult<Customer>>(sJson);
+					var apiResult = JsonConvert.DeserializeObject<ApiResult<Customer>>(sJson);
 
-					if (result2.ApiMessageType != ApiMessageType.ERROR)
+					if (apiResult.ApiMessageType != ApiMessageType.ERROR)
 					{
-						var c = result2.Object;
+						var c = apiResult.Object;
 
 						var db = DependencyService.Get<IDbManager>();
 						var user = db.GetUserData();
@@ -88,7 +88,7 @@ namespace ForensicMobile
 					}
 					else
 					{
-						throw new Exception(result2.Message);
+						throw new Exception(apiResult.Message);
 					}
 				}
 				else
