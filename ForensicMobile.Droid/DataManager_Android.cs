@@ -37,8 +37,7 @@ namespace ForensicMobile.Droid
             string documentsPath = Environment.GetFolderPath(System.Environment.SpecialFolder.Personal); // Documents folder
             var path = System.IO.Path.Combine(documentsPath, sqliteFilename);
 
-            var con = new SQLiteConnection(path,false);
-            return con;
+            return new SQLiteConnection(path,false);
         }
 
         public void SetUserData(UserData data)
@@ -54,10 +53,9 @@ namespace ForensicMobile.Droid
         {
             try
             {
-                var result = (from u in database.Table<UserData>()
-                              orderby u.Id descending
-                              select u).First();
-                return result;
+                return (from u in database.Table<UserData>()
+                        orderby u.Id descending
+                        select u).First();
             }
             catch
             {

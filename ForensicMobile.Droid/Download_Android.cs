@@ -30,8 +30,7 @@ namespace ForensicMobile.Droid
             string destinationFile;
             if (!TryGetDestination(file.Nome, out destinationFile))
                 return false;
-            var exists = File.Exists(destinationFile);
-            return exists;
+            return File.Exists(destinationFile);
         }
 
         private bool TryGetDestination(string name, out string destinationFile)

@@ -60,7 +60,7 @@ namespace ForensicMobile
             try
             {
                 HttpWebRequest reqDocList = Utils.GetApiDocumentsRequest(pageCurrent + 1, itemsPerPage);
-                reqDocList.BeginGetResponse(new AsyncCallback(onEndGetData), (object)reqDocList);
+                reqDocList.BeginGetResponse(new AsyncCallback(onEndGetData), reqDocList);
             }
             catch
             {

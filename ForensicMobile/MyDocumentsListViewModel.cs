@@ -123,11 +123,6 @@ namespace ForensicMobile
                     this.OnErrorOccurred(ex.Message);
                 });
             }
-            finally
-            {
-
-
-            }
         }
 
 
@@ -160,8 +155,6 @@ namespace ForensicMobile
                 {
                     this.CanLoadMore = false;
                 }
-
-                list = null;
             }
             else
             {
